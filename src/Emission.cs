@@ -2,10 +2,8 @@ using MediaPortal;
 using MediaPortal.Util;
 using MediaPortal.Profile;
 using MediaPortal.Player;
-using MediaPortal.Ripper;
 using MediaPortal.GUI.Library;
 using MediaPortal.Dialogs;
-using MediaPortal.Playlists;
 using MediaPortal.Configuration;
 
 namespace MediaPortal.GUI.TVGemist
@@ -13,7 +11,7 @@ namespace MediaPortal.GUI.TVGemist
     /// <summary>
     /// General Emission class to work with Serie and Episode
     /// </summary>
-    public class Emission
+    public partial class Emission
     {
         /// <summary>
         /// Fields start as empty strings, not null, so string calls on title and url do not fail

@@ -9,6 +9,8 @@ using MediaPortal.GUI.Library;
 using MediaPortal.Player;
 using MediaPortal.Dialogs;
 
+using Action = MediaPortal.GUI.Library.Action;
+
 namespace MediaPortal.GUI.TVGemist
 {
     /// <summary>
@@ -530,9 +532,8 @@ namespace MediaPortal.GUI.TVGemist
                         String[] fields = s.Split(';');
                         String valueStr = StringUtils.MakeFirstUpper(StringUtils.ConvertString(fields[0]));
                         Emission emission = new Serie(valueStr, fields[1]);
-                        // Contains uses reference equality for Emission here, so a new Serie is
-                        // never found and every line is added even when the title is already
-                        // listed.
+                        // Contains compares titles (Emission is IEquatable by title), so a line
+                        // whose title is already listed is not added again.
                         if (!emissions.Contains(emission))
                         {
                             emissions.Add(emission);

@@ -6,6 +6,8 @@ using MediaPortal.Player;
 using MediaPortal.GUI.Library;
 using MediaPortal.Dialogs;
 
+using Action = MediaPortal.GUI.Library.Action;
+
 namespace MediaPortal.GUI.TVGemist
 {
     /// <summary>

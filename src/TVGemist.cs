@@ -71,20 +71,12 @@ namespace MediaPortal.GUI.TVGemist
     /// <summary>
     /// Emission represents an base TV program
     /// </summary>
-    public abstract class Emission : IEquatable<Emission>
+    public abstract partial class Emission : IEquatable<Emission>
     {
-        #region Properties
-
         /// <summary>
         /// Equality compares titles only, so two emissions with the same title count as equal
         /// whatever their url or rating.
         /// </summary>
-        public string title;
-        public string url;
-        public double rating;
-
-        #endregion
-
         public bool Equals(Emission other)
         {
             // Throws when other or this.title is null.

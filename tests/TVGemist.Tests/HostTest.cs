@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using MediaPortal;
+using MediaPortal.Configuration;
+using MediaPortal.GUI.Library;
+using MediaPortal.GUI.TVGemist;
+using MediaPortal.Player;
+using MediaPortal.Profile;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TVGemist.Tests
+{
+    /// <summary>
+    /// Starts the sites stand-in and the host with the plug-in once; each test begins on the host's
+    /// home screen with no settings, no favourites and nothing playing.
+    /// </summary>
+    public abstract class HostTest
+    {
+        protected static readonly string Skin;
+        protected static readonly string Data = Path.Combine(Path.GetTempPath(), "tvgemist-tests-" + Guid.NewGuid().ToString("N"));
+        protected static readonly string ConfigFolder;
+
+        static HostTest()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(folder, "skin")))
+            {
+                folder = Path.GetDirectoryName(folder);
+            }
+            Skin = Path.Combine(folder, "skin");
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Sites.Server.Start(0).Port);
+            Assert.True(Host.Start(typeof(TVGemistPlugin).Assembly, Skin, Data));
+            ConfigFolder = Config.GetFolder(Config.Dir.Config);
+        }
+
+        protected HostTest()
+        {
+            GUIWindowManager.ActivateWindow((int)GUIWindow.Window.WINDOW_HOME);
+            foreach (string file in Directory.GetFiles(ConfigFolder))
+            {
+                File.Delete(file);
+            }
+            GUIPropertyManager.Properties.Clear();
+            g_Player.CurrentFile = null;
+        }
+
+        /// <summary>
+        /// Runs host commands, a line each, and returns what the host printed.
+        /// </summary>
+        protected static string Run(params string[] lines)
+        {
+            return Host.Run(string.Join("\n", lines) + "\n");
+        }
+
+        /// <summary>
+        /// Registers a new instance of a window, loaded from its skin file, in place of the old one.
+        /// </summary>
+        protected static void Fresh(GUIWindow window, string skinFile)
+        {
+            Assert.True(window.Load(Path.Combine(Skin, skinFile)));
+            GUIWindowManager.Add(window);
+        }
+
+        protected static void Setting(string name, bool value)
+        {
+            using (Settings settings = new Settings(Path.Combine(ConfigFolder, "tvgemist.xml"), false))
+            {
+                settings.SetValueAsBool("settings", name, value);
+            }
+        }
+
+        protected static int Active
+        {
+            get { return GUIWindowManager.ActiveWindow; }
+        }
+
+        /// <summary>
+        /// The labels of the active window's list.
+        /// </summary>
+        protected static string[] Items
+        {
+            get { return GUIWindowManager.GetWindow(Active).Controls.OfType<GUIListControl>().First().Items.Select(i => i.Label).ToArray(); }
+        }
+
+        protected static string Property(string name)
+        {
+            return GUIPropertyManager.GetProperty(name);
+        }
+    }
+}
