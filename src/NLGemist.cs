@@ -492,7 +492,7 @@ namespace MediaPortal.GUI.TVGemist
             string securityCode = worker.GetNLGemistSecurityCode(securityCodeUrl + qs);
 
             // A missing code shows an error dialog and returns an empty url.
-            if (securityCode != null)
+            if (!String.IsNullOrEmpty(securityCode))
             {
                 string UrlBody = worker.GetUrl(url + "&md5=" + securityCode);
 
