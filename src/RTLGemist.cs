@@ -99,13 +99,13 @@ namespace MediaPortal.GUI.TVGemist
 
                 if (viewFavorites)
                 {
-                    // Favourites keep their raw relative url, so the full play url is built here;
-                    // a normal listing passes its url as it stands.
+                    // Entries keep their raw relative url, so the full play url is built here
+                    // for favourites and a normal listing alike.
                     url = GetPlayUrl(favorites[facadeview.SelectedListItemIndex].url);
                 }
                 else
                 {
-                    url = emissions[facadeview.SelectedListItemIndex].url;
+                    url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
                 }
                 
                 PlayEmission(url, 0);

@@ -40,6 +40,10 @@ namespace TVGemist.Tests
         protected HostTest()
         {
             GUIWindowManager.ActivateWindow((int)GUIWindow.Window.WINDOW_HOME);
+            // The windows that keep their lists between visits start anew; RTLGemist's Init fills a
+            // static table once, so its new window only loads its skin.
+            Fresh(new NLGemist(), "tvgemist_uitzendinggemist.xml");
+            Fresh(new RTLGemist(), "tvgemist_rtlgemist.xml");
             foreach (string file in Directory.GetFiles(ConfigFolder))
             {
                 File.Delete(file);
@@ -56,10 +60,7 @@ namespace TVGemist.Tests
             return Host.Run(string.Join("\n", lines) + "\n");
         }
 
-        /// <summary>
-        /// Registers a new instance of a window, loaded from its skin file, in place of the old one.
-        /// </summary>
-        protected static void Fresh(GUIWindow window, string skinFile)
+        private static void Fresh(GUIWindow window, string skinFile)
         {
             Assert.True(window.Load(Path.Combine(Skin, skinFile)));
             GUIWindowManager.Add(window);

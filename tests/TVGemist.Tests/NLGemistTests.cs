@@ -7,11 +7,6 @@ namespace TVGemist.Tests
 {
     public class NLGemistTests : HostTest
     {
-        public NLGemistTests()
-        {
-            Fresh(new NLGemist(), "tvgemist_uitzendinggemist.xml");
-        }
-
         [Fact]
         public void NavigationListsTheMatchingSeriesOfAllPages()
         {
