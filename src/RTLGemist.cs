@@ -100,8 +100,8 @@ namespace MediaPortal.GUI.TVGemist
                 if (viewFavorites)
                 {
                     // Entries keep their raw relative url, so the full play url is built here
-                    // for favourites and a normal listing alike.
-                    url = GetPlayUrl(favorites[facadeview.SelectedListItemIndex].url);
+                    // for favourites and a normal listing alike; the rows shown are emissions.
+                    url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
                 }
                 else
                 {

@@ -88,6 +88,8 @@ namespace TVGemist.Tests
 
             Run("click 3", "click 2", "select");
             Assert.Equal(" /RTL Boulevard", Property("#navpath"));
+            Run("move 1", "play", "back");
+            Assert.Equal("http://www.rtl.nl/system/video/wvx/20011/1500.wvx", g_Player.CurrentFile);
             Run("back");
             Assert.Equal(new[] { "RTL Boulevard" }, Items);
 
