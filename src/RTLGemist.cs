@@ -97,16 +97,9 @@ namespace MediaPortal.GUI.TVGemist
             {
                 string url = String.Empty;
 
-                if (viewFavorites)
-                {
-                    // Entries keep their raw relative url, so the full play url is built here
-                    // for favourites and a normal listing alike; the rows shown are emissions.
-                    url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
-                }
-                else
-                {
-                    url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
-                }
+                // Entries keep their raw relative url, so the full play url is built here; the
+                // rows shown, favourites or a normal listing, are emissions.
+                url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
                 
                 PlayEmission(url, 0);
                 return;
