@@ -4,6 +4,7 @@ using MediaPortal.Player;
 using MediaPortal.Util;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -390,7 +391,12 @@ namespace MediaPortal.GUI.TVGemist
 
             if (dlg.SelectedLabelText == "Toevoegen aan favorieten.")
             {
-                favorites.Add(series[facadeview.SelectedListItemIndex]);
+                // Emission equality is by title, so a series already among the favourites is not
+                // added again.
+                if (!favorites.Exists(f => f.Equals(series[facadeview.SelectedListItemIndex])))
+                {
+                    favorites.Add(series[facadeview.SelectedListItemIndex]);
+                }
             }
 
             if (dlg.SelectedLabelText == "Verwijderen van favorieten.")
@@ -518,7 +524,11 @@ namespace MediaPortal.GUI.TVGemist
 
                     XPathNavigator node = navigator.SelectSingleNode(expression);
 
-                    playUrl = node.Value;
+                    // Metadata without a stream of the chosen quality leaves the url empty.
+                    if (node != null)
+                    {
+                        playUrl = node.Value;
+                    }
                 }
                 catch (XmlException e)
                 {
@@ -587,8 +597,9 @@ namespace MediaPortal.GUI.TVGemist
                 navItems.Add(new NavigationItem(item.Groups["name"].Value,
                     host + "/index.php/selectie?searchitem=" + search + "&" + search + "=" + item.Groups["url"].Value));
             }
-            // Drops the first option, so a select with no options throws here.
-            navItems.RemoveAt(0);
+            // Drops the first option, the "choose" entry; a page without the select has none.
+            if (navItems.Count > 0)
+                navItems.RemoveAt(0);
         }
 
         /// <summary>
@@ -684,10 +695,9 @@ namespace MediaPortal.GUI.TVGemist
                 plot = StringUtils.ConvertString(plot);
 
                 rating = item.Groups["rating"].Value;
-                Double.TryParse(rating, out ratingDouble);
-                // Site rating out of 10 scaled by 2/10; 7 becomes 1.4. An unparsable rating gives
-                // 0.
-                ratingDouble = (ratingDouble * 2) / 10; // Omrekenen naar /5 in stappen van 0.5
+                Double.TryParse(rating, NumberStyles.Float, CultureInfo.InvariantCulture, out ratingDouble);
+                // Site rating out of 10 halved; 7 becomes 3.5. An unparsable rating gives 0.
+                ratingDouble = ratingDouble / 2; // Omrekenen naar /5 in stappen van 0.5
 
                 watched = item.Groups["watched"].Value;
 

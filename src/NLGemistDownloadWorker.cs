@@ -77,26 +77,38 @@ namespace MediaPortal.GUI.TVGemist
             req.ContentType = postType;
             req.CookieContainer = cc;
 
-            HttpWebResponse wr = (HttpWebResponse)req.GetResponse();
-            foreach (Cookie cookie in wr.Cookies)
+            HttpWebResponse wr = null;
+            try
             {
-                cc.Add(cookie);
-            }
+                wr = (HttpWebResponse)req.GetResponse();
+                foreach (Cookie cookie in wr.Cookies)
+                {
+                    cc.Add(cookie);
+                }
 
-            recstream = wr.GetResponseStream();
-            if (readResultData)
-            {
-                if (findSecurityCode)
+                recstream = wr.GetResponseStream();
+                if (readResultData)
                 {
-                    readSecurityCode();
-                }
-                else
-                {
-                    readResult();
+                    if (findSecurityCode)
+                    {
+                        readSecurityCode();
+                    }
+                    else
+                    {
+                        readResult();
+                    }
                 }
             }
-            recstream.Close();
-            _workerCompleted = true;
+            finally
+            {
+                // Also when the request or the reading fails: the response is released and the
+                // wait in startWorker ends, with result left empty.
+                if (wr != null)
+                {
+                    wr.Close();
+                }
+                _workerCompleted = true;
+            }
         }
 
         public void readSecurityCode()

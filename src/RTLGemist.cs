@@ -238,7 +238,12 @@ namespace MediaPortal.GUI.TVGemist
             // passed to dlg.Add.
             if (dlg.SelectedLabelText == "Toevoegen aan favorieten.")
             {
-                favorites.Add((Serie)emissions[facadeview.SelectedListItemIndex]);
+                // Emission equality is by title, so a series already among the favourites is not
+                // added again.
+                if (!favorites.Exists(f => f.Equals(emissions[facadeview.SelectedListItemIndex])))
+                {
+                    favorites.Add((Serie)emissions[facadeview.SelectedListItemIndex]);
+                }
             }
             if (dlg.SelectedLabelText == "Verwijderen van favorieten.")
             {

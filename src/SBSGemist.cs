@@ -166,8 +166,11 @@ namespace MediaPortal.GUI.TVGemist
             if (dlg.SelectedLabelText == "Toevoegen aan favorieten.")
             {
                 // Only reached from the full series view, where row indices line up with the
-                // sorted Series list; the same Serie can be added more than once.
-                Favs.Add(Series[facadeview.SelectedListItemIndex]);
+                // sorted Series list; a Serie whose title is already in Favs is not added again.
+                if (!Favs.Exists(f => f.Equals(Series[facadeview.SelectedListItemIndex])))
+                {
+                    Favs.Add(Series[facadeview.SelectedListItemIndex]);
+                }
             }
             else if (dlg.SelectedLabelText == "Verwijderen van favorieten.")
             {

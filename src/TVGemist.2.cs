@@ -2,6 +2,7 @@ namespace MediaPortal.GUI.TVGemist
 {
 	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using System.Text.RegularExpressions;
 
 	using MediaPortal.GUI.Library;
@@ -135,12 +136,14 @@ namespace MediaPortal.GUI.TVGemist
 				// Further episodes are paged under a different path, serie2, with a 1-based pgNum
 				// query argument appended.
 				String urlPg2 = url.Replace(@"/index.php/serie", @"/index.php/serie2");
-				// The loop stops only when a fetched page lacks the paging text; a page that
-				// always contains it keeps this loop running.
+				// The loop stops when a fetched page lacks the paging text or adds no episodes, as
+				// a page past the last one does even when it shows the paging text.
 				while (moreEmissions)
 				{
 					String pageUrl = urlPg2 + "&pgNum=" + ++pgNum;
+					int episodeCount = Episodes.Count;
 					this.GetEpisodes(StringUtils.ConvertString(NLGemist.worker.GetUrl(pageUrl)), true, out moreEmissions);
+					moreEmissions = moreEmissions && Episodes.Count > episodeCount;
 				}
 			}
 		}
@@ -199,8 +202,9 @@ namespace MediaPortal.GUI.TVGemist
 						double tempDouble;
 						if (match.Success)
 						{
-                            // If parsing fails tempDouble stays 0, giving a rating of 0.
-                            double.TryParse(match.Groups[1].Value, out tempDouble);
+                            // The site writes a dot whatever the culture; if parsing fails
+                            // tempDouble stays 0, giving a rating of 0.
+                            double.TryParse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tempDouble);
 							// Scales the site rating to the skin's range, for example 4.5 becomes
 							// 4.5 * 2 / 10 = 0.9.
 							tempDouble = ((tempDouble * 2) / 10);

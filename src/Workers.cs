@@ -92,17 +92,18 @@ namespace MediaPortal.GUI.TVGemist
 
         protected override void _DownloadWorker(object sender, DoWorkEventArgs e)
         {
-            Uri uri = new Uri(workUrl);
-
             try
             {
+                // Inside the try, so a malformed url also ends the wait in startWorker.
+                Uri uri = new Uri(workUrl);
                 WebClient client = new WebClient();
                 client.Encoding = Encoding.GetEncoding("UTF-8");
                 client.Headers.Add("user-agent", "Mozilla/5.0 (Windows; U; Windows NT 6.0; en-US; rv:1.9.0.1) Gecko/2008070208 Firefox/3.0.1");
                 Stream stream = client.OpenRead(uri);
-                StreamReader reader = new StreamReader(stream, client.Encoding);
-                result = reader.ReadToEnd();
-                reader.Close();
+                using (StreamReader reader = new StreamReader(stream, client.Encoding))
+                {
+                    result = reader.ReadToEnd();
+                }
             }
             catch (System.Exception ex)
             {
@@ -257,11 +258,17 @@ namespace MediaPortal.GUI.TVGemist
 
                     ResponseText.Length = 0; // reset to 0 length;
                     String Line;
-                    while ((Line = sr.ReadLine()) != null)
+                    try
                     {
-                        ResponseText.Append(Line);
+                        while ((Line = sr.ReadLine()) != null)
+                        {
+                            ResponseText.Append(Line);
+                        }
                     }
-                    resp.Close();
+                    finally
+                    {
+                        resp.Close();
+                    }
                 }
                 else
                 {
@@ -288,22 +295,28 @@ namespace MediaPortal.GUI.TVGemist
             string trailer = getFiletrailer();
             System.IO.FileInfo f = new System.IO.FileInfo(aFilename);
 
-            // Set total length of all parts
-            coRequest.ContentLength = fields.Length + header.Length + trailer.Length + f.Length;
+            // Set total length of all parts, in the bytes writeString sends
+            coRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(fields + header + trailer) + f.Length;
 
             // Get request stream
             System.IO.Stream reqStream = getStream();
 
-            // Send fields, header, file and trailing data
-            writeString(reqStream, fields);
-            writeString(reqStream, header);
-            writeFile(reqStream, aFilename);
-            writeString(reqStream, trailer);
+            try
+            {
+                // Send fields, header, file and trailing data
+                writeString(reqStream, fields);
+                writeString(reqStream, header);
+                writeFile(reqStream, aFilename);
+                writeString(reqStream, trailer);
 
-            // The response is read before the request stream is closed; if an exception is thrown,
-            // both reqStream and the request are left open.
-            getResponse();
-            reqStream.Close();
+                // The response is read before the request stream is closed, which happens also
+                // when an exception is thrown.
+                getResponse();
+            }
+            finally
+            {
+                reqStream.Close();
+            }
             coRequest = null;
         }
 
@@ -327,19 +340,24 @@ namespace MediaPortal.GUI.TVGemist
             string fields = getFormfields();
             string trailer = getTrailer();
 
-            // Set content length
-            coRequest.ContentLength = fields.Length + trailer.Length;
+            // Set content length, in the bytes writeString sends
+            coRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(fields + trailer);
 
             // Get request stream
             System.IO.Stream reqStream = getStream();
 
-            // Send fields and footer
-            writeString(reqStream, fields);
-            writeString(reqStream, trailer);
+            try
+            {
+                // Send fields and footer
+                writeString(reqStream, fields);
+                writeString(reqStream, trailer);
 
-            getResponse();
-
-            reqStream.Close();
+                getResponse();
+            }
+            finally
+            {
+                reqStream.Close();
+            }
             coRequest = null;
         }
 
@@ -350,9 +368,9 @@ namespace MediaPortal.GUI.TVGemist
         /// <param name="str">String to write</param>
         public void writeString(System.IO.Stream io, string str)
         {
-            // ASCII turns any non-ASCII character into '?', which changes the content and no
-            // longer matches the declared length.
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(str);
+            // UTF-8 keeps non-ASCII field values and file names; the declared length counts
+            // these bytes.
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
             io.Write(bytes, 0, bytes.Length);
         }
 
@@ -427,18 +445,23 @@ namespace MediaPortal.GUI.TVGemist
                 System.IO.FileMode.Open,
                 System.IO.FileAccess.Read);
 
-            fs.Seek(0, System.IO.SeekOrigin.Begin);
-
-            byte[] buf = new byte[BufferSize];
-            int read;
-            // Copies in BufferSize chunks of 10240 bytes by default; BufferSize must be positive
-            // or nothing is copied.
-            while ((read = fs.Read(buf, 0, BufferSize)) > 0)
+            try
             {
-                io.Write(buf, 0, read);
-            }
+                fs.Seek(0, System.IO.SeekOrigin.Begin);
 
-            fs.Close();
+                byte[] buf = new byte[BufferSize];
+                int read;
+                // Copies in BufferSize chunks of 10240 bytes by default; BufferSize must be positive
+                // or nothing is copied.
+                while ((read = fs.Read(buf, 0, BufferSize)) > 0)
+                {
+                    io.Write(buf, 0, read);
+                }
+            }
+            finally
+            {
+                fs.Close();
+            }
         }    //writeFile
     }    //MultipartForm
 }

@@ -206,9 +206,16 @@ namespace Sites
                     episode.Attribute("date").Value, episode.Attribute("rating").Value, episode.Attribute("views").Value);
             }
             html.Append("</tbody></table>\n");
-            if (serie.Elements("episode").Count() > skip + EpisodesPerPage)
+            // The pager, on every page when there is more than one, also past the last page.
+            int pages = (serie.Elements("episode").Count() - 1) / EpisodesPerPage;
+            if (pages > 1)
             {
-                html.AppendFormat("Ga naar pagina <a href=\"index.php/serie2?serID={0}&amp;pgNum={1}\">{1}</a>\n", serie.Attribute("id").Value, page + 1);
+                html.Append("Ga naar pagina");
+                for (int i = 1; i <= pages; i++)
+                {
+                    html.AppendFormat(" <a href=\"index.php/serie2?serID={0}&amp;pgNum={1}\">{1}</a>", serie.Attribute("id").Value, i);
+                }
+                html.Append("\n");
             }
             return html.Append("</body></html>").ToString();
         }
@@ -256,7 +263,7 @@ namespace Sites
                 XElement streams = new XElement("streams");
                 if (code != null && code == Arg(query, "md5"))
                 {
-                    foreach (string quality in new[] { "bb", "sb" })
+                    foreach (string quality in ((string)episode.Attribute("streams") ?? "bb sb").Split(' '))
                     {
                         streams.Add(new XElement("stream", new XAttribute("compressie_kwaliteit", quality),
                             new XAttribute("compressie_formaat", "wmv"), "http://cgi.omroep.nl/streams/" + id + "/" + quality + ".wmv"));

@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using MediaPortal;
 using MediaPortal.Configuration;
 using MediaPortal.GUI.Library;
@@ -50,6 +52,18 @@ namespace TVGemist.Tests
             }
             GUIPropertyManager.Properties.Clear();
             g_Player.CurrentFile = null;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        /// <summary>
+        /// Runs the work on a thread of the test's culture and fails when it has not ended within a
+        /// minute, instead of hanging the test run.
+        /// </summary>
+        protected static void Within(ThreadStart work)
+        {
+            Thread thread = new Thread(work) { CurrentCulture = CultureInfo.CurrentCulture, IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "it does not end");
         }
 
         /// <summary>

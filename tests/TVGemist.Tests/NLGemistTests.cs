@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Net;
 using MediaPortal.GUI.TVGemist;
 using MediaPortal.Player;
 using Xunit;
@@ -25,18 +27,35 @@ namespace TVGemist.Tests
 
             Run("choose 7 2");
             Assert.Equal(new[] { "Sesamstraat" }, Items);
+
+            // With the site unreachable the window still opens, its choices empty.
+            IWebProxy sites = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 1);
+            string printed = null;
+            try
+            {
+                Within(() => printed = Run("back", "click 2"));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = sites;
+            }
+            Assert.DoesNotContain("error:", printed);
+            Assert.Equal(6800, Active);
+            Assert.Contains("SelectButtonControl \"Omroep\": " + System.Environment.NewLine, printed);
         }
 
         [Fact]
         public void MustSeeShowsThumbnailsAndDetailsAndPlays()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
             Run("home", "click 2");
             Assert.Equal(new[] { "Boer zoekt Vrouw", "De Wereld Draait Door", "Sesamstraat" }, Items);
             Assert.True(File.Exists(Path.Combine(Data, "thumbs", "MPTemp-serie103.png")));
 
             Run("move 1");
             Assert.Equal("9870", Property("#votes"));
-            Assert.Equal("1.4", Property("#rating"));
+            Assert.Equal("3,5", Property("#rating"));
             Assert.Equal("Dagelijkse talkshow.", Property("#plot"));
 
             Run("select");
@@ -64,7 +83,10 @@ namespace TVGemist.Tests
         [Fact]
         public void SeriesInfoListsEveryEpisode()
         {
-            Run("home", "click 2", "choose 3 0", "select", "select");
+            // The site's ratings have a dot, also where the culture's decimal sign is a comma, and
+            // its pager shows on every page, also past the last one.
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            Within(() => Run("home", "click 2", "choose 3 0", "select", "select"));
             Assert.Equal(6801, Active);
             Assert.Equal("Boer zoekt Vrouw", Property("#title"));
             Assert.Equal("Boeren op zoek naar de liefde.", Property("#plot"));
@@ -74,7 +96,7 @@ namespace TVGemist.Tests
             Assert.True(File.Exists(Path.Combine(Data, "thumbs", "MPTemp-serie101.png")));
 
             Run("move 3");
-            Assert.Equal("0.8", Property("#rating"));
+            Assert.Equal("0,8", Property("#rating"));
             Assert.Equal("Aflevering 2", Property("#plotoutline"));
         }
 
@@ -86,6 +108,12 @@ namespace TVGemist.Tests
 
             Run("back", "back", "choose 5 1", "move 2", "play");
             Assert.Equal("http://cgi.omroep.nl/streams/1052/bb.wmv", g_Player.CurrentFile);
+
+            // An episode without the broadband stream plays nothing.
+            g_Player.CurrentFile = null;
+            string printed = Run("back", "choose 3 0", "select", "move 1", "select", "move 1", "select");
+            Assert.DoesNotContain("error:", printed);
+            Assert.Null(g_Player.CurrentFile);
         }
 
         [Fact]

@@ -31,6 +31,11 @@ namespace TVGemist.Tests
             Assert.Equal(new[] { "CSI: Miami", "Goede Tijden, Slechte Tijden", "Het Nieuwe Programma", "House", "RTL Nieuws Extra" }, Items);
             Run("click 6");
             Assert.Equal(new[] { "Actiefilms", "Film van de week", "Goede Tijden, Slechte Tijden", "Het Nieuwe Programma", "RTL Nieuws Extra" }, Items);
+
+            // A url that is no absolute url gives an empty page.
+            string page = null;
+            Within(() => page = RTLGemist.xmlWorker.GetUrl("videomenu.xml"));
+            Assert.Equal("", page);
         }
 
         [Fact]
