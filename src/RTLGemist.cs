@@ -93,7 +93,8 @@ namespace MediaPortal.GUI.TVGemist
                 xmlWorker.cancelWorker();
             }
 
-            if (action.wID == Action.ActionType.ACTION_PLAY)
+            // An empty list, such as an empty favourites list, has no row to play.
+            if (action.wID == Action.ActionType.ACTION_PLAY && facadeview.SelectedListItemIndex >= 0)
             {
                 string url = String.Empty;
 
@@ -216,8 +217,9 @@ namespace MediaPortal.GUI.TVGemist
         protected override void OnShowContextMenu()
         {
             GUIListItem item = this.facadeview.SelectedListItem;
-            // Only folder rows (series) can be added to or removed from favourites.
-            if (!item.IsFolder) return;
+            // Only folder rows (series) can be added to or removed from favourites; an empty list
+            // has no row.
+            if (item == null || !item.IsFolder) return;
 
             GUIDialogMenu dlg = (GUIDialogMenu)GUIWindowManager.GetWindow((int)GUIWindow.Window.WINDOW_DIALOG_MENU);
 

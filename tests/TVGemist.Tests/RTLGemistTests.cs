@@ -100,6 +100,7 @@ namespace TVGemist.Tests
 
             Run("menu", "1");
             Assert.Empty(Items);
+            Assert.DoesNotContain("error:", Run("menu", "play"));
         }
     }
 }
