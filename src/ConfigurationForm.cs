@@ -202,9 +202,9 @@ namespace MediaPortal.GUI.TVGemist
 
         private void okBtn_Click(object sender, System.EventArgs e)
         {
-            string mpTvGemistFolder = global::MediaPortal.Configuration.Config.GetFolder(global::MediaPortal.Configuration.Config.Dir.Config);
+            string mpTvGemistFolder = MediaPortal.Configuration.Config.GetFolder(MediaPortal.Configuration.Config.Dir.Config);
 			//Save the settings file
-			using (global::MediaPortal.Profile.Settings writer = new global::MediaPortal.Profile.Settings(mpTvGemistFolder + @"\tvgemist.xml", false))
+			using (MediaPortal.Profile.Settings writer = new MediaPortal.Profile.Settings(mpTvGemistFolder + @"\tvgemist.xml", false))
 			{
 				// The file is cleared before writing, so any key not written here is lost on every
 				// save.

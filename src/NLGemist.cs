@@ -166,7 +166,7 @@ namespace MediaPortal.GUI.TVGemist
             }
             else if (action.wID == MediaPortal.GUI.Library.Action.ActionType.ACTION_PLAY && facadeview.Focus)
             {
-                string castUrl = string.Empty;
+                string castUrl;
                 // The facade index is only valid against the list currently shown, so the source
                 // list follows ViewFavorites.
                 if (ViewFavorites)
@@ -753,8 +753,7 @@ namespace MediaPortal.GUI.TVGemist
         public static void PlayEmission(string url)
         {
             // Plays the url as a stream; fullscreen video is opened only when playback started.
-            bool result = g_Player.PlayAudioStream(url, true);
-            if (result)
+            if (g_Player.PlayAudioStream(url, true))
             {
                 GUIGraphicsContext.IsFullScreenVideo = true;
                 GUIWindowManager.ActivateWindow((int)GUIWindow.Window.WINDOW_FULLSCREEN_VIDEO);

@@ -33,7 +33,7 @@ namespace MediaPortal.GUI.TVGemist
         {
             if (NLGemist.debugMode)
             {
-                Log.Info("TVGemist: Trying to get session cookies for URL: {0}", url.ToString());
+                Log.Info("TVGemist: Trying to get session cookies for URL: {0}", url);
             }
             workUrl = url;
             readResultData = false;
@@ -44,7 +44,7 @@ namespace MediaPortal.GUI.TVGemist
         {
             if (NLGemist.debugMode)
             {
-                Log.Info("TVGemist: Trying to get securityCode for URL: {0}", url.ToString());
+                Log.Info("TVGemist: Trying to get securityCode for URL: {0}", url);
             }
             // result is cleared before the worker starts, so an empty string comes back when
             // nothing is read or no code is found.
@@ -60,7 +60,7 @@ namespace MediaPortal.GUI.TVGemist
         {
             if (NLGemist.debugMode)
             {
-                Log.Info("TVGemist: Trying to get following URL: {0}", url.ToString());
+                Log.Info("TVGemist: Trying to get following URL: {0}", url);
             }
             result = String.Empty;
             findSecurityCode = false;
@@ -135,7 +135,6 @@ namespace MediaPortal.GUI.TVGemist
         {
             StringBuilder sb = new StringBuilder();
             byte[] buf = new byte[8192];
-            string tempString = null;
             int count = 0;
 
             do
@@ -145,8 +144,7 @@ namespace MediaPortal.GUI.TVGemist
                 {
                     // Each chunk is decoded on its own; with iso-8859-1 every byte is one
                     // character, so splitting at 8192 bytes cannot break a character.
-                    tempString = Encoding.GetEncoding("iso-8859-1").GetString(buf, 0, count);
-                    sb.Append(tempString);
+                    sb.Append(Encoding.GetEncoding("iso-8859-1").GetString(buf, 0, count));
                 }
             }
             while (count > 0);

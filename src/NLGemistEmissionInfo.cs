@@ -69,10 +69,9 @@ namespace MediaPortal.GUI.TVGemist
 		{
 			if (control == listview)
 			{
-				String url = String.Empty;
 				// The list items are added in the same order as Episodes, so the selected list
 				// index is also the index into Episodes.
-				url = NLGemist.GetPlayUrl(Episodes[listview.SelectedListItemIndex].url);
+				String url = NLGemist.GetPlayUrl(Episodes[listview.SelectedListItemIndex].url);
 				NLGemist.PlayEmission(url);
 			}
 			base.OnClicked (controlId, control, actionType);

@@ -96,11 +96,9 @@ namespace MediaPortal.GUI.TVGemist
             // An empty list, such as an empty favourites list, has no row to play.
             if (action.wID == Action.ActionType.ACTION_PLAY && facadeview.SelectedListItemIndex >= 0)
             {
-                string url = String.Empty;
-
                 // Entries keep their raw relative url, so the full play url is built here; the
                 // rows shown, favourites or a normal listing, are emissions.
-                url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
+                string url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
                 
                 PlayEmission(url, 0);
                 return;
@@ -162,8 +160,7 @@ namespace MediaPortal.GUI.TVGemist
                 }
                 else
                 {
-                    string url = String.Empty;
-                    url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
+                    string url = GetPlayUrl(emissions[facadeview.SelectedListItemIndex].url);
                     PlayEmission(url, 0);
                 }
             }
@@ -308,11 +305,11 @@ namespace MediaPortal.GUI.TVGemist
                     // With rtlHideDrm on, the series root keeps only one listed entry and the
                     // films root selects a node that the shown code never creates, so both root
                     // lists are cut down.
-                    if (xmlUrl.Equals(rootUrl) && currentRoot.Equals("series") && rtlHideDrm != false)
+                    if (xmlUrl.Equals(rootUrl) && currentRoot.Equals("series") && rtlHideDrm)
                     {
                         expr = XPathExpression.Compile("//li[@rel='/soaps/gtst/videomenu.xml']");
                     }
-                    else if (xmlUrl.Equals(rootUrl) && currentRoot.Equals("films") && rtlHideDrm != false)
+                    else if (xmlUrl.Equals(rootUrl) && currentRoot.Equals("films") && rtlHideDrm)
                     {
                         expr = XPathExpression.Compile("//niets_zonder_drm");
                     }
@@ -338,8 +335,8 @@ namespace MediaPortal.GUI.TVGemist
                     {
                         String valueStr = iterator.Current.ToString();
                         valueStr = StringUtils.MakeFirstUpper(StringUtils.ConvertString(valueStr));
-                        String rel = iterator.Current.GetAttribute("rel", "").ToString();
-                        String cssClass = iterator.Current.GetAttribute("class", "").ToString().Trim();
+                        String rel = iterator.Current.GetAttribute("rel", "");
+                        String cssClass = iterator.Current.GetAttribute("class", "").Trim();
                         // The class attribute decides the type: "folder" gives a browsable Serie,
                         // anything else a playable Episode.
                         if (cssClass.Equals("folder"))
@@ -402,9 +399,8 @@ namespace MediaPortal.GUI.TVGemist
             emissions.Sort(ec);
             foreach (Emission emission in emissions)
             {
-                string titel = emission.title;
                 GUIListItem item = new GUIListItem();
-                item.Label = titel;
+                item.Label = emission.title;
                 item.IsFolder = emission is Serie;
                 if (item.IsFolder)
                 {
@@ -421,11 +417,10 @@ namespace MediaPortal.GUI.TVGemist
 
         private void ShowDialog(string text)
         {
-            GUIDialogOK dlg = (GUIDialogOK)new GUIDialogOK();
+            GUIDialogOK dlg = new GUIDialogOK();
             dlg.SetHeading("Error");
             dlg.SetLine(1, text);
             dlg.DoModal(GetID);
-            return;
         }
 
         private void ClearEmissionData()

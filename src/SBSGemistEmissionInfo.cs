@@ -63,7 +63,7 @@ namespace MediaPortal.GUI.TVGemist
 
         public override void OnAction(Action action)
         {
-            if (action.wID == (Action.ActionType.ACTION_PREVIOUS_MENU))
+            if (action.wID == Action.ActionType.ACTION_PREVIOUS_MENU)
             {
                 SBSGemist.xmlWorker.cancelWorker();
             }
