@@ -47,7 +47,7 @@ namespace MediaPortal.GUI.TVGemist
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.rtlHiBpsBox = new System.Windows.Forms.CheckBox();
             this.okBtn = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.cancelBtn = new System.Windows.Forms.Button();
             this.tabControl1 = new System.Windows.Forms.TabControl();
             this.Speed = new System.Windows.Forms.TabPage();
             this.tabPage1 = new System.Windows.Forms.TabPage();
@@ -114,15 +114,15 @@ namespace MediaPortal.GUI.TVGemist
             this.okBtn.UseVisualStyleBackColor = true;
             this.okBtn.Click += new System.EventHandler(this.okBtn_Click);
             // 
-            // button1
+            // cancelBtn
             // 
-            this.button1.Location = new System.Drawing.Point(93, 147);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 4;
-            this.button1.Text = "Cancel";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.cancelBtn.Location = new System.Drawing.Point(93, 147);
+            this.cancelBtn.Name = "cancelBtn";
+            this.cancelBtn.Size = new System.Drawing.Size(75, 23);
+            this.cancelBtn.TabIndex = 4;
+            this.cancelBtn.Text = "Cancel";
+            this.cancelBtn.UseVisualStyleBackColor = true;
+            this.cancelBtn.Click += new System.EventHandler(this.cancelBtn_Click);
             // 
             // tabControl1
             // 
@@ -184,7 +184,7 @@ namespace MediaPortal.GUI.TVGemist
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(298, 182);
             this.Controls.Add(this.tabControl1);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.cancelBtn);
             this.Controls.Add(this.okBtn);
             this.Name = "ConfigurationForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
@@ -218,7 +218,7 @@ namespace MediaPortal.GUI.TVGemist
             this.Dispose(true);
         }
 
-        private void button1_Click(object sender, System.EventArgs e)
+        private void cancelBtn_Click(object sender, System.EventArgs e)
         {
             this.Dispose(true);
         }
@@ -228,7 +228,7 @@ namespace MediaPortal.GUI.TVGemist
         private System.Windows.Forms.RadioButton bbBtn;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Button okBtn;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button cancelBtn;
         private System.Windows.Forms.TabControl tabControl1;
         private System.Windows.Forms.TabPage Speed;
         private System.Windows.Forms.CheckBox rtlHiBpsBox;

@@ -16,8 +16,8 @@ namespace MediaPortal.GUI.TVGemist
         /// </summary>
         public static void SaveFavoritesXML(String section, List<Serie> series)
         {
-            string loadPath = Config.GetFolder(Config.Dir.Config);
-            string path = loadPath + @"\tvgemist_fav.xml";
+            string savePath = Config.GetFolder(Config.Dir.Config);
+            string path = savePath + @"\tvgemist_fav.xml";
             XmlDocument d = new XmlDocument();
             XmlElement rootElement = null;
             if (File.Exists(path))
@@ -59,14 +59,14 @@ namespace MediaPortal.GUI.TVGemist
         public static List<Serie> LoadFavoritesXML(String section)
         {
             List<Serie> series = new List<Serie>();
-            string savePath = Config.GetFolder(Config.Dir.Config);
-            using (MediaPortal.Profile.Settings reader = new MediaPortal.Profile.Settings(savePath + @"\tvgemist_fav.xml", false))
+            string loadPath = Config.GetFolder(Config.Dir.Config);
+            using (MediaPortal.Profile.Settings reader = new MediaPortal.Profile.Settings(loadPath + @"\tvgemist_fav.xml", false))
             {
                 int idx = 0;
-                bool cont = false;
+                bool done = false;
                 // Reads indexes 0,1,2,... and stops at the first empty title, so a gap in the
                 // numbering hides all later entries.
-                while (!cont)
+                while (!done)
                 {
                     // Load entry if set
                     string title = reader.GetValueAsString(section, "programName." + idx, "");
@@ -74,7 +74,7 @@ namespace MediaPortal.GUI.TVGemist
                     //Cancel if no title found for serie
                     if (title.Equals(""))
                     {
-                        cont = true;
+                        done = true;
                         continue;
                     }
 

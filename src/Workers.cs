@@ -55,21 +55,21 @@ namespace MediaPortal.GUI.TVGemist
         {
             try
             {
-                string tvGemistDirectory = Config.GetFolder(Config.Dir.Thumbs);
+                string thumbsFolder = Config.GetFolder(Config.Dir.Thumbs);
     
                 WebClient wc = new WebClient();
                 // The file is saved as MPTemp-<last URL segment> in the thumbs folder, so two
                 // images with the same file name overwrite each other.
                 string filename = Path.GetFileName(url.Substring(url.LastIndexOf("/") + 1));
-                wc.DownloadFile(url, tvGemistDirectory + "\\MPTemp-" + filename);
+                wc.DownloadFile(url, thumbsFolder + "\\MPTemp-" + filename);
 
                 // DownloadFile is synchronous, so after it returns the file normally already
                 // exists and this loop ends at once.
-                while (!File.Exists(tvGemistDirectory + "\\MPTemp-" + filename))
+                while (!File.Exists(thumbsFolder + "\\MPTemp-" + filename))
                 {
                     GUIWindowManager.Process();
                 }
-                return (tvGemistDirectory + "\\MPTemp-" + filename);
+                return (thumbsFolder + "\\MPTemp-" + filename);
             }
             catch (System.Exception ex)
             {

@@ -44,7 +44,7 @@ namespace TVGemist.Tests
                 Assert.True(Control<CheckBox>(form, "rtlHiBpsBox").Checked);
                 Assert.False(Control<CheckBox>(form, "drmBox").Checked);
                 Control<CheckBox>(form, "drmBox").Checked = true;
-                Control<Button>(form, "button1").PerformClick();
+                Control<Button>(form, "cancelBtn").PerformClick();
             });
             Assert.False(File.Exists(settings));
 
@@ -63,7 +63,7 @@ namespace TVGemist.Tests
             {
                 Assert.True(Control<RadioButton>(form, "sbBtn").Checked);
                 Assert.False(Control<RadioButton>(form, "bbBtn").Checked);
-                Control<Button>(form, "button1").PerformClick();
+                Control<Button>(form, "cancelBtn").PerformClick();
             });
         }
 
