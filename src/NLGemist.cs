@@ -139,7 +139,7 @@ namespace MediaPortal.GUI.TVGemist
         /// </summary>
         public override int GetID
         {
-            get { return 6800; }
+            get { return (int)MyTVGemistWindows.Ids.UITZENDINGGEMIST; }
             set { base.GetID = value; }
         }
 

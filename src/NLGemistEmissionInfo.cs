@@ -21,7 +21,7 @@ namespace MediaPortal.GUI.TVGemist
 		{
 			// This window ID is fixed; the skin file and any code that activates this window must
 			// use the same number.
-			get { return 6801; }
+			get { return (int)MyTVGemistWindows.Ids.UITZENDINGGEMIST_INFO; }
 			set{ base.GetID = value; }
 		}
 

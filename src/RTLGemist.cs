@@ -71,7 +71,7 @@ namespace MediaPortal.GUI.TVGemist
 
         public override int GetID
         {
-            get { return 6802; }
+            get { return (int)MyTVGemistWindows.Ids.RTLGEMIST; }
             set { base.GetID = value; }
         }
 

@@ -58,7 +58,7 @@ namespace MediaPortal.GUI.TVGemist
         {
             get
             {
-                return 6803;
+                return (int)MyTVGemistWindows.Ids.SBSGEMIST;
             }
             set
             {
@@ -241,10 +241,10 @@ namespace MediaPortal.GUI.TVGemist
 
             facadeview.View = GUIFacadeControl.ViewMode.List;
             
-            foreach (Serie Serie in Series)
+            foreach (Serie serie in Series)
             {
                 GUIListItem item = new GUIListItem();
-                item.Label = Serie.title;
+                item.Label = serie.title;
                 item.IsFolder = true;
 
                 Util.Utils.SetDefaultIcons(item);
@@ -260,10 +260,10 @@ namespace MediaPortal.GUI.TVGemist
 
             facadeview.View = GUIFacadeControl.ViewMode.List;
 
-            foreach (Serie Serie in Favs)
+            foreach (Serie serie in Favs)
             {
                 GUIListItem item = new GUIListItem();
-                item.Label = Serie.title;
+                item.Label = serie.title;
                 item.IsFolder = true;
 
                 Util.Utils.SetDefaultIcons(item);

@@ -28,7 +28,7 @@ namespace MediaPortal.GUI.TVGemist
         /// </summary>
         public override int GetID
         {
-            get { return 6799; }
+            get { return (int)MyTVGemistWindows.Ids.TVGEMIST; }
             // The setter only forwards to the base, so the getter's fixed value is what callers
             // always see.
             set { base.GetID = value; }
